@@ -1,0 +1,9 @@
+using Autodesk.Windows;
+
+
+
+namespace Autodesk.Ribbon.FlowRibbon;
+
+public class FlowRibbonRowPanel : RibbonRowPanel
+{
+};
