@@ -20,7 +20,11 @@ namespace Autodesk.Ribbon.FlowRibbon
         /// <summary>
         /// No overflow. Sizes collapsed to minimum. Overflow could not fit.
         /// </summary>
-        Error
+        Error,
+        /// <summary>
+        /// A critical failure.
+        /// </summary>
+        Critical
     }
 
   /// <summary>
@@ -71,7 +75,8 @@ namespace Autodesk.Ribbon.FlowRibbon
       TextOff,
       Small,
       Compact,
-      Large
+      Large,
+      Standard
   }
 
   public delegate void delegate_RibbonAppearanceChanged(RibbonAppearanceChangedEventArgs e);

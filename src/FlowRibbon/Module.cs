@@ -32,5 +32,10 @@ public class Module
       }
     }
 
+  /// <summary>
+  /// Gives the Menu stored under the key in <see cref="Resources"/>.
+  /// </summary>
+  public static delegate_FlowMenuResource MenuResource { get; } = key => Resources?[key] as Menu;
+
   #endregion
 }

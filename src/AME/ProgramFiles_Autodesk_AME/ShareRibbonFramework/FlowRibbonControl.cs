@@ -739,7 +739,7 @@ namespace Autodesk.Ribbon.FlowRibbon
             }
 
 			// if there is a row of slideout arrows or we're showing the panel titles show the legacy width
-			if (panelSource.HasSlideOutPanelRows || this.ShowPanelTitleInVerticalRibbon)
+			if (panelSource.HasSlideout() || this.ShowPanelTitleInVerticalRibbon)
             {
 				dWidthAvailable -= 18; // Additional 18px of padding to account for the arrow on the side and the border of the slideout thumbnail
             }
