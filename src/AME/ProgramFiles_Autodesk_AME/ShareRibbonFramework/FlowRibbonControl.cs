@@ -81,6 +81,7 @@ namespace Autodesk.Ribbon.FlowRibbon
 			base()
 		{
 			this.HostWindow = this;
+			mRibbons.Add(this);
 
 			this.ContextMenuOpened += new EventHandler<RibbonContextMenuEventArgs>(_RibbonControl_ContextMenuOpened);
 			this.ContextMenuClosed += new EventHandler<RibbonContextMenuEventArgs>(_RibbonControl_ContextMenuClosed);
