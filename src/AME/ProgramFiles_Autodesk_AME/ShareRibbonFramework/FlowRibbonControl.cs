@@ -334,7 +334,7 @@ namespace Autodesk.Ribbon.FlowRibbon
 		{
 			int index = FindMenuItemUsingCommandParameter(itemCollection, commandParameter);
 
-			if ( index > 0 )
+			if ( index >= 0 )
 			{
 				index+=1;
 				itemCollection.Insert(index, newItem);
