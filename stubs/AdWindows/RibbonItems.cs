@@ -49,7 +49,7 @@ namespace Autodesk.Windows
     /// A button that holds a list of items. </summary>
     public class RibbonListButton : RibbonButton
     {
-        private bool mIsSynchronizedWithCurrentItem = true;
+        private bool mIsSynchronizedWithCurrentItem;
 
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
 
