@@ -98,6 +98,11 @@ namespace FlowRibbon.Tests
 
                 Assert.Equal(new[] { "opened", "closed", "opened", "closed" }, handler.Calls);
                 Assert.Equal(new[] { "Other hidden", "Other shown" }, ribbon.Toggled);
+
+                // The panel shown again stands before the one other visible panel
+                ToggleWhileOpen(ribbon.ContextMenu, host.Panel);
+                ToggleWhileOpen(ribbon.ContextMenu, host.Panel);
+                Assert.Equal(new[] { "Other hidden", "Other shown", "Panel hidden", "Panel shown" }, ribbon.Toggled);
             });
         }
 

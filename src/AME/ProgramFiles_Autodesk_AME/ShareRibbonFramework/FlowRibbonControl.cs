@@ -497,7 +497,7 @@ namespace Autodesk.Ribbon.FlowRibbon
 					}
 				}
 			}
-			if (mVisiblePanelNames.Count == 1)
+			if (determinedPanelName == string.Empty && mVisiblePanelNames.Count == 1)
 			{
 				hidePanel = true;
 				determinedPanelName = mVisiblePanelNames[0] as string;
