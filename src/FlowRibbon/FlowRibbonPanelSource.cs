@@ -1143,7 +1143,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                         CompressItems(itemArray, firstItem, groupCount, ref rowItems, bFlowVertical ? null : m_LargePlaceHolderItem);
                         index = index - groupCount + 1;
                         groupCount = 0;
-                        if (nextItem == null)
+                        if (nextItem == null && index + 1 >= rowItems.Count)
                             break;
                     }
                 }

@@ -43,6 +43,18 @@ namespace FlowRibbon.Tests
 
                 FlowRibbonControl.SetRibbonAppearance(RibbonAppearance.Compact);
                 Assert.Equal(new RibbonItem[] { a, b, c }, host.Source.Items);
+
+                // The slideout's buttons, after the panel break, are laid in two rows too
+                var d = Host.Button("d");
+                var e = Host.Button("e");
+                host.Source.AddItem(new RibbonPanelBreak());
+                host.Source.AddItem(d);
+                host.Source.AddItem(e);
+                FlowRibbonControl.SetRibbonAppearance(RibbonAppearance.Large);
+                Assert.Equal(3, host.Source.Items.Count);
+                Assert.IsType<RibbonPanelBreak>(host.Source.Items[1]);
+                rows = Assert.IsType<FlowRibbonRowPanel>(host.Source.Items[2]);
+                Assert.Equal(new RibbonItem[] { d, null, e }, rows.Items.Select(item => item is RibbonRowBreak ? null : item));
             });
         }
 
