@@ -267,7 +267,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                         var hostedItem = tempPlaceHolder.ActualFlowItem.HostedRibbonItem;
                         if(item.Id == hostedItem.Id)
                         {
-                            if (tempPlaceHolder.ResizedSize == "Standard")
+                            if (item.Size == RibbonItemSize.Large)
                             {
                                 placeHolder.ResizedSize = "Large";
                             }

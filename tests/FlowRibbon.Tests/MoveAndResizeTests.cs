@@ -97,6 +97,11 @@ namespace FlowRibbon.Tests
                 record = Assert.IsType<FlowRibbonResizePlaceHolder>(Assert.Single(host.Source.ResizedButtons));
                 Assert.Equal("Standard", record.ResizedSize);
 
+                // Resized to the size it has: the record keeps that size
+                Assert.True(host.Source.ResizeCommand("a", "Standard"));
+                record = Assert.IsType<FlowRibbonResizePlaceHolder>(Assert.Single(host.Source.ResizedButtons));
+                Assert.Equal("Standard", record.ResizedSize);
+
                 Assert.True(host.Source.ResizeCommand("s", "Large"));
                 Assert.Equal(RibbonItemSize.Standard, s.Size);
                 Assert.False(host.Source.IsItemResized("s"));
