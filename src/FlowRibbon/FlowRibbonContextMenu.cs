@@ -276,7 +276,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                 return;
             }
 
-            mRibbonItem = (Autodesk.Windows.RibbonItem)mClickedItem;
+            mRibbonItem = mClickedItem;
             
             FlowRibbonPanelSource panelSource = mClickedPanel.Source as FlowRibbonPanelSource;
             // Ensure that the menu's target item is actually in the collection its supposed to be.
@@ -493,7 +493,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                 return;
             }
 
-            mRibbonItem = (Autodesk.Windows.RibbonItem)mClickedItem;
+            mRibbonItem = mClickedItem;
             this.Visibility = System.Windows.Visibility.Visible;
 
             FlowRibbonPanelSource panelSource = mClickedPanel.Source as FlowRibbonPanelSource;
@@ -563,7 +563,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                 return;
             }
 
-            mRibbonItem = (Autodesk.Windows.RibbonItem)mClickedItem;
+            mRibbonItem = mClickedItem;
             this.Visibility = System.Windows.Visibility.Visible;
             this.IsChecked = false;
 

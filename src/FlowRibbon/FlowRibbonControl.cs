@@ -500,7 +500,7 @@ namespace Autodesk.Ribbon.FlowRibbon
 			if (determinedPanelName == string.Empty && mVisiblePanelNames.Count == 1)
 			{
 				hidePanel = true;
-				determinedPanelName = mVisiblePanelNames[0] as string;
+				determinedPanelName = mVisiblePanelNames[0];
 			}
 			if (determinedPanelName != string.Empty)
 			{

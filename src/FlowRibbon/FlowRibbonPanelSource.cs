@@ -1340,7 +1340,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                                         newItem.Orientation = ((RibbonButton)item).Orientation;
                                     }
                                 }
-                                ribbonItem = (RibbonItem)newItem;
+                                ribbonItem = newItem;
                             }
                             ReflowItems.Add(ribbonItem);
                         }
