@@ -696,8 +696,7 @@ namespace Autodesk.Ribbon.FlowRibbon
             {
                 button.Orientation = Orientation.Horizontal;
             }
-            FlowRibbonSplitButton split = null;
-            split = item as FlowRibbonSplitButton;
+            FlowRibbonSplitButton split = item as FlowRibbonSplitButton;
             if (split != null && split.FlyoutIsExpaned)
             {
                 foreach (RibbonItem expandedItem in split.ExpandableItems)
@@ -1276,32 +1275,14 @@ namespace Autodesk.Ribbon.FlowRibbon
                                 RibbonItem tempItem = FindItem(base.Items, ribbonItem.Id);
                                 if (ribbonItem is RibbonCommandItem && ((RibbonCommandItem)ribbonItem).IsCheckable)
                                 {
-                                    FlowRibbonToggleButton temp;
-                                    FlowRibbonToggleButton temp2 = tempItem as FlowRibbonToggleButton;
-                                    if (temp2 != null)
-                                    {
-                                        temp = temp2;
-                                    }
-                                    else
-                                    {
-                                        temp = new FlowRibbonToggleButton();
-                                    }
+                                    FlowRibbonToggleButton temp = tempItem as FlowRibbonToggleButton ?? new FlowRibbonToggleButton();
                                     temp.IsChecked = ((RibbonCommandItem)ribbonItem).IsChecked;
                                     imNewItem = temp;
                                     newItem = temp;
                                 }
                                 else
                                 {
-                                    FlowRibbonButton temp;
-                                    FlowRibbonButton temp2 = tempItem as FlowRibbonButton;
-                                    if (temp2 != null)
-                                    {
-                                        temp = temp2;
-                                    }
-                                    else
-                                    {
-                                        temp = new FlowRibbonButton();
-                                    }
+                                    FlowRibbonButton temp = tempItem as FlowRibbonButton ?? new FlowRibbonButton();
                                     imNewItem = temp;
                                     newItem = temp;
                                 }
