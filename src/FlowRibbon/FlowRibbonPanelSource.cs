@@ -130,7 +130,7 @@ namespace Autodesk.Ribbon.FlowRibbon
 
         public bool ResizeCommand(String strInternalName, String sResizedSize)
         {
-            RibbonItem ItemToMove = null;
+            RibbonItem ItemToResize = null;
             bool bFoundInFirstPanelBreakArea = true;
             for (int Index = 0; Index < this.mOriginalItems.Count; Index++)
             {
@@ -152,12 +152,12 @@ namespace Autodesk.Ribbon.FlowRibbon
                     {
                         if ((TempItem.Id != null && TempItem.Id.Equals(strInternalName)) || (TempItem.UID != null && TempItem.UID.Equals(strInternalName)))
                         {
-                            ItemToMove = TempItem;
+                            ItemToResize = TempItem;
                             break;
                         }
                     }
 
-                    if (ItemToMove == null)
+                    if (ItemToResize == null)
                     {
                         continue;
                     }
@@ -165,7 +165,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                 }
                 else if ((Item.Id != null && Item.Id.Equals(strInternalName)) || (Item.UID != null && Item.UID.Equals(strInternalName)))
                 {
-                    ItemToMove = Item;
+                    ItemToResize = Item;
                     break;
                 }
                 else if (Item is IFlowRibbonExpandableParent)
@@ -178,10 +178,10 @@ namespace Autodesk.Ribbon.FlowRibbon
                         if ((ExpandableItem.Id != null && ExpandableItem.Id.Equals(strInternalName)) || 
                             (ExpandableItem.UID != null && ExpandableItem.UID.Equals(strInternalName)))
                         {
-                            ItemToMove = ExpandableItem;
+                            ItemToResize = ExpandableItem;
                         }
 
-                        IFlowRibbonExpandedCommandItem ExpandedCommand = ItemToMove as IFlowRibbonExpandedCommandItem;
+                        IFlowRibbonExpandedCommandItem ExpandedCommand = ItemToResize as IFlowRibbonExpandedCommandItem;
                         if(ExpandedCommand != null)
                         {
                             ExpandedCommand.ParentItem = Item;
@@ -189,21 +189,21 @@ namespace Autodesk.Ribbon.FlowRibbon
                         }
                     }
                     
-                    if (ItemToMove != null)
+                    if (ItemToResize != null)
                     {
                         break;
                     }
                 }
             }
 
-            if (ItemToMove != null)
+            if (ItemToResize != null)
             {
                 if (bFoundInFirstPanelBreakArea)
                 {
-                    this.Resize(ItemToMove, sResizedSize);
+                    this.Resize(ItemToResize, sResizedSize);
 
                     // Add an entry to flowdata giving the new size 
-                    this.CacheResizedButton(ItemToMove);
+                    this.CacheResizedButton(ItemToResize);
                 }
                 return true;
             }
@@ -231,19 +231,19 @@ namespace Autodesk.Ribbon.FlowRibbon
                 IFlowRibbonExpandableParent parent = expandedCommandItem.ParentItem as IFlowRibbonExpandableParent;
                 if(parent != null)
                 {
-                    RibbonItem parentItem = null;
-                    foreach(var newItems in parent.ExpandableItems)
+                    RibbonItem matchingItem = null;
+                    foreach(var expandableItem in parent.ExpandableItems)
                     {
-                        if(newItems != null && newItems.Id == item.Id)
+                        if(expandableItem != null && expandableItem.Id == item.Id)
                         {
-                            parentItem = newItems;
+                            matchingItem = expandableItem;
                             break;
                         }
                     }
-                    if(parentItem != null)
+                    if(matchingItem != null)
                     {
-                        parentItem.Size = item.Size;
-                        RibbonButton RButton = parentItem as RibbonButton;
+                        matchingItem.Size = item.Size;
+                        RibbonButton RButton = matchingItem as RibbonButton;
                         if(button != null && RButton != null)
                             RButton.Orientation = button.Orientation;
                     }
@@ -1644,10 +1644,10 @@ namespace Autodesk.Ribbon.FlowRibbon
 
             if (m_bDPrint)
             {
-                String sss = "     MeasureItemWidth=" + width.ToString();
+                String message = "     MeasureItemWidth=" + width.ToString();
                 if (item.Text != null)
-                    sss += ", " + item.Text;
-                Trace.WriteLine(sss);
+                    message += ", " + item.Text;
+                Trace.WriteLine(message);
             }
 
             return width;
@@ -1713,21 +1713,21 @@ namespace Autodesk.Ribbon.FlowRibbon
                 PanelItems.RemoveAt(firstItem);
             }
             FlowRibbonRowPanel rowPanel = new FlowRibbonRowPanel();
-            bool bFirst = false;
+            bool bRowAdded = false;
             foreach (RibbonItemCollection sourceRow in itemArray)
             {
                 if (sourceRow == null && placeHolderItem != null)
                 {
-                    if (bFirst)
+                    if (bRowAdded)
                     {
                         rowPanel.Items.Add(new RibbonRowBreak());
                     }
                     rowPanel.Items.Add(placeHolderItem);
-                    bFirst = true;
+                    bRowAdded = true;
                 }
                 else if (sourceRow != null)
                 {
-                    if (bFirst)
+                    if (bRowAdded)
                     {
                         rowPanel.Items.Add(new RibbonRowBreak());
                     }
@@ -1735,7 +1735,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                     {
                         rowPanel.Items.Add(item);
                     }
-                    bFirst = true;
+                    bRowAdded = true;
                 }
             }
             PanelItems.Insert(firstItem, rowPanel);
