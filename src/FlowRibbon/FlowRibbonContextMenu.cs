@@ -603,11 +603,11 @@ namespace Autodesk.Ribbon.FlowRibbon
 
                         if (mContextItemChoice == RibbonAppearance.Large)
                         {
-                            resizeTo = "Large";
+                            resizeTo = FlowRibbonSettingConsts.SETTING_VALUE_LARGE;
                         }
                         else
                         {
-                            resizeTo = "Standard";
+                            resizeTo = FlowRibbonSettingConsts.SETTING_VALUE_STANDARD;
                         }
 
                         panelSource.Resize(mRibbonItem, resizeTo);

@@ -212,11 +212,11 @@ namespace Autodesk.Ribbon.FlowRibbon
 
         public bool Resize(RibbonItem item, String sResizedSize)
         {
-            if (sResizedSize == "Large")
+            if (sResizedSize == FlowRibbonSettingConsts.SETTING_VALUE_LARGE)
             {
                 item.Size = RibbonItemSize.Large;
             }
-            else if (sResizedSize == "Standard")
+            else if (sResizedSize == FlowRibbonSettingConsts.SETTING_VALUE_STANDARD)
             {
                 item.Size = RibbonItemSize.Standard;
             }
@@ -255,7 +255,7 @@ namespace Autodesk.Ribbon.FlowRibbon
         public bool CacheResizedButton(RibbonItem item)
         {
 
-            FlowRibbonResizePlaceHolder placeHolder = CreateRibbonItemResizePlaceHolder(item, "Standard");
+            FlowRibbonResizePlaceHolder placeHolder = CreateRibbonItemResizePlaceHolder(item, FlowRibbonSettingConsts.SETTING_VALUE_STANDARD);
             if(placeHolder != null)
             {
                 int index = -1;
@@ -269,7 +269,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                         {
                             if (item.Size == RibbonItemSize.Large)
                             {
-                                placeHolder.ResizedSize = "Large";
+                                placeHolder.ResizedSize = FlowRibbonSettingConsts.SETTING_VALUE_LARGE;
                             }
                             mResizePlaceHolders.Insert(index, placeHolder);
                             mResizePlaceHolders.RemoveAt(index + 1);
@@ -279,7 +279,7 @@ namespace Autodesk.Ribbon.FlowRibbon
                 }
                 if (item.Size == RibbonItemSize.Large)
                 {
-                    placeHolder.ResizedSize = "Large";
+                    placeHolder.ResizedSize = FlowRibbonSettingConsts.SETTING_VALUE_LARGE;
                 }
                 this.mResizePlaceHolders.Add(placeHolder);
                 return true;
