@@ -24,6 +24,11 @@ namespace Autodesk.Ribbon.FlowRibbon
 		[Conditional("DEBUG")]
 		public static void Assert ( bool condition, FlowFailureType type, string message )
 		{
+			if ( condition )
+			{
+				return;
+			}
+
 			if ( UsingAssertDialog == false )
 			{
 				Trace.WriteLine(message);
@@ -32,8 +37,11 @@ namespace Autodesk.Ribbon.FlowRibbon
 
 			if ( type == FlowFailureType.Critical )
 			{
+				MessageBox.Show(message, debugError, MessageBoxButton.OK, MessageBoxImage.Error);
 				return;
 			}
+
+			MessageBox.Show(message, debugWarning, MessageBoxButton.OK, MessageBoxImage.Warning);
 		}
 
 		[Conditional("DEBUG")]

@@ -372,13 +372,13 @@ namespace Autodesk.Ribbon.FlowRibbon
 
 			if (index >= itemCollection.Count)
 			{
-				if (forceAfter)
-					itemCollection.Add(new Separator());
+				if (forceAfter && ((itemCollection.Count == 0) || (itemCollection[itemCollection.Count-1] as Separator == null)))
+					itemCollection.Add(new Separator() { Tag = tag });
 				return itemCollection.Count;
 			}
 
 			// next item is a separator, don't double
-			if ((index < (itemCollection.Count-1)) && (itemCollection[index] as Separator != null))
+			if ((index < itemCollection.Count) && (itemCollection[index] as Separator != null))
 			{
 				return index;
 			}

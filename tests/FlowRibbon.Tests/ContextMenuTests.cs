@@ -128,6 +128,12 @@ namespace FlowRibbon.Tests
                 Assert.Equal(1, FlowRibbonControl.AddSeparator(items, 1, false, "mine"));
                 Assert.Equal(0, FlowRibbonControl.AddSeparator(items, 0, false, "mine"));
                 Assert.Equal(5, items.Count);
+                // At the end: a tagged separator, and none after the last separator
+                Assert.Equal(6, FlowRibbonControl.AddSeparator(items, 5, true, "mine"));
+                Assert.Equal(6, FlowRibbonControl.AddSeparator(items, 6, true, "mine"));
+                // The last item is a separator already
+                Assert.Equal(5, FlowRibbonControl.AddSeparator(items, 5, false, "mine"));
+                Assert.Equal(6, items.Count);
                 items.Add(new Separator());
                 items.Insert(0, new Separator());
                 items.Insert(4, new Separator());

@@ -153,8 +153,10 @@ namespace FlowRibbon.Tests
                 {
                     using (var trace = new TraceCapture())
                     {
+                        FlowAssertUtil.Assert(true, FlowFailureType.Warning, "passing assert message");
                         FlowAssertUtil.Assert(false, FlowFailureType.Warning, "flow assert message");
                         Assert.Contains("flow assert message", trace.Text);
+                        Assert.DoesNotContain("passing assert message", trace.Text);
                     }
                 }
                 finally
