@@ -378,7 +378,7 @@ namespace Autodesk.Ribbon.FlowRibbon
 			}
 
 			// next item is a separator, don't double
-			if ((index < itemCollection.Count) && (itemCollection[index] as Separator != null))
+			if (itemCollection[index] as Separator != null)
 			{
 				return index;
 			}
